@@ -112,7 +112,7 @@ namespace JFotosProdutos
 
                 Shared.servidor = eservidor.Text.Trim();
                 // envia para serv
-                if (Shared.APIExecutar("DELETE FROM prod_imagem WHERE Produto = " + eproduto.Text.Trim() + ";") &&
+                if (!Shared.APIExecutar("DELETE FROM prod_imagem WHERE Produto = " + eproduto.Text.Trim() + ";") ||
                     !Shared.APIExecutar(
                         "INSERT INTO prod_imagem (Produto, Imagem, Imagem2) " +
                         "VALUES (" + eproduto.Text.Trim() + ", '" + nfoto + "', '');"))

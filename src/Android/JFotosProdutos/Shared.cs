@@ -71,6 +71,7 @@ namespace JFotosProdutos
                 var content = new StringContent(envio, Encoding.UTF8, "application/json");
                 responseContent = "http://" + servidor.Trim() + ":63313/api/geral";
                 responseContent = cliente.PostAsync(responseContent, content).Result.Content.ReadAsStringAsync().Result;
+                txtretorno = responseContent;
 
                 dados = new retorno();
                 dados = JsonConvert.DeserializeObject<retorno>(responseContent);
@@ -279,7 +280,11 @@ namespace JFotosProdutos
 
         public static async void Compartilhar(string arquivo)
         {
-
+            await Xamarin.Essentials.Share.RequestAsync(new Xamarin.Essentials.ShareFileRequest
+            {
+                Title = arquivo,
+                File = new Xamarin.Essentials.ShareFile(System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), arquivo))
+            });
         }
 
         public static Android.App.AlertDialog.Builder alerta = null;
