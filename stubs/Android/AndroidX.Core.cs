@@ -9,7 +9,7 @@ namespace AndroidX.Core.Content
         {
             if (!Android.App.Host.Declares(authority))
                 throw new ArgumentException("Couldn't find meta-data for provider with authority " + authority);
-            return new Android.Net.Uri("content://" + authority + "/cache/" + System.IO.Path.GetFileName(file.AbsolutePath), file.AbsolutePath);
+            return new Android.Net.Uri(file.AbsolutePath);
         }
     }
 }

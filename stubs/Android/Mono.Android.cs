@@ -72,7 +72,6 @@ namespace Android.Content.PM
 {
     public enum ScreenOrientation
     {
-        Unspecified = -1,
         Portrait = 1
     }
 }
@@ -101,10 +100,8 @@ namespace Android.Net
 {
     public sealed class Uri
     {
-        readonly string text;
         internal readonly string file;
-        internal Uri(string text, string file) { this.text = text; this.file = file; }
-        public override string ToString() => text;
+        internal Uri(string file) { this.file = file; }
     }
 }
 
