@@ -124,7 +124,7 @@ namespace JFotosProdutos
                 envio = "{ \"tipo\" : \"EXECUTAR\", \"comando\" : \""
                               + TextoTo64(query)
                               + "\", \"nomebd\" : \"janusdb\" }";
-                System.Threading.Tasks.Task.Run(() => result = AcessarApi(envio, 30).Result).Wait(30000);
+                System.Threading.Tasks.Task.Run(() => result = AcessarApi(envio, 30).Result).Wait();
 
                 if (!result)
                 {
