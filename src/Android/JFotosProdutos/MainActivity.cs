@@ -47,7 +47,7 @@ namespace JFotosProdutos
                 GC.Collect();
                 if (requestCode == 99)
                 {
-                    if ((int)resultCode == -1)
+                    if (resultCode == Result.Ok)
                     {
                         nfoto = "";
                         Bitmap bm = BitmapFactory.DecodeFile(nomeCache);
