@@ -73,7 +73,6 @@ namespace JFotosProdutos
                 responseContent = cliente.PostAsync(responseContent, content).Result.Content.ReadAsStringAsync().Result;
                 txtretorno = responseContent;
 
-                dados = new retorno();
                 dados = JsonConvert.DeserializeObject<retorno>(responseContent);
                 return true;
             }
@@ -320,7 +319,7 @@ namespace JFotosProdutos
                 float originWidth = original.Width;
                 float originHeight = original.Height;
 
-                Canvas Canvas = new Canvas(cropImg);
+                Canvas canvas = new Canvas(cropImg);
                 float scale = largura / originWidth;
                 float xTranslation = 0.0f;
                 float yTranslation = altura - originHeight * scale;
@@ -330,7 +329,7 @@ namespace JFotosProdutos
 
                 Paint paint = new Paint();
                 paint.FilterBitmap = true;
-                Canvas.DrawBitmap(original, transformation, paint);
+                canvas.DrawBitmap(original, transformation, paint);
                 return cropImg;
             }
             catch (Exception ex)
@@ -369,7 +368,7 @@ namespace JFotosProdutos
                 var btarray = System.Convert.ToBase64String(stream.ToArray());
                 stream.Dispose();
 
-                return btarray.ToString();
+                return btarray;
             }
             catch (IOException e)
             {
